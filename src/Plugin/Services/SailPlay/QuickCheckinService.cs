@@ -212,7 +212,7 @@ namespace Plugin.App.Services.SailPlay
                 return true;
             }
 
-            if (userData != null && userData.Status == Clients.SailPlay.Enums.ResponceStatus.OK)
+            if (userData != null && userData.Status == Clients.SailPlay.Enums.ResponceStatus.Ok)
             {
                 _orderUserService.AddUser(order, userData, checkInType, operationService, false);
                 return true;

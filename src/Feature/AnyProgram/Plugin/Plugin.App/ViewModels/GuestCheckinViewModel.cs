@@ -8,8 +8,6 @@ using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
-using Awesome.Worker.Extensions.Background.Extensions;
-using Awesome.Worker.Extensions.Background.ViewModels;
 using Clients.SailPlay.Base;
 using Clients.SailPlay.Enums;
 using Clients.SailPlay.Models;
@@ -27,7 +25,7 @@ using Plugin.Sdk.Wpf.Helpers;
 using Plugin.Sdk.Wpf.Interfaces;
 using Plugin.Sdk.Wpf.ViewModels;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.UI;
@@ -35,7 +33,7 @@ using Serilog;
 
 namespace Plugin.App.Wpf.ViewModels
 {
-    public class GuestCheckinViewModel : ReactiveObject, IRoutableViewModel, Splat.IEnableLogger
+    public partial class GuestCheckinViewModel : ReactiveObject, IRoutableViewModel, Splat.IEnableLogger
     {
         private const string DefaultStatusMessage =
             "Чтобы зачекинить гостя, введите номер телефона или отсканируйте QR код.";
@@ -157,25 +155,25 @@ namespace Plugin.App.Wpf.ViewModels
         #region Public Properties
 
         [Reactive]
-        public string Phone { get; set; }
+        public partial string Phone { get; set; }
 
         [Reactive]
-        public string RangeCountCharCardNumber { get; set; }
+        public partial string RangeCountCharCardNumber { get; set; }
 
         [Reactive]
-        public string StatusMessage { get; set; }
+        public partial string StatusMessage { get; set; }
 
         /// <summary>
         /// Разрешен ручной ввод
         /// </summary>
         [Reactive]
-        public bool IsAcceptManualCheckIn { get; set; }
+        public partial bool IsAcceptManualCheckIn { get; set; }
 
         /// <summary>
         /// Состояние панели сообщений
         /// </summary>
         [Reactive]
-        public StatusPanelState PanelState { get; set; }
+        public partial StatusPanelState PanelState { get; set; }
 
         private Dispatcher Dispatcher => (HostScreen as AppRouterScreen)?.View.Dispatcher;
 
@@ -352,7 +350,7 @@ namespace Plugin.App.Wpf.ViewModels
                         return;
                     }
 
-                    if (user?.StatusCode == ResponceStatusCode.PhoneNotFound)
+                    if (user?.StatusCode == ResponceStatusCode.PhoneNumberNotFound)
                     {
                         user = _sailPlayUserService.CreateGuest(Phone, RegistrationType.Auto);
                     }

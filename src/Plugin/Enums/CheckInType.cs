@@ -1,0 +1,12 @@
+namespace Plugin.App.Enums
+{
+    /// <summary>
+    /// Способ, которым гость найден
+    /// </summary>
+    public enum CheckInType
+    {
+        Unknown,
+        Phone,
+        Card
+    }
+}

@@ -1,0 +1,11 @@
+namespace Plugin.App.Enums
+{
+    /// <summary>
+    /// Как открыть экран лояльности
+    /// </summary>
+    public enum OpenKind
+    {
+        Default,
+        WithoutActionChoice
+    }
+}

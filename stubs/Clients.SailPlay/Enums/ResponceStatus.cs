@@ -1,0 +1,9 @@
+// Заглушка клиента SailPlay.
+namespace Clients.SailPlay.Enums
+{
+    public enum ResponceStatus
+    {
+        Ok,
+        Error
+    }
+}

@@ -1,0 +1,10 @@
+// Заглушка SDK плагинов.
+using System;
+
+namespace Plugin.Sdk.Wpf.Interfaces
+{
+    public interface IDialogNotifyService
+    {
+        IObservable<string> BarcodeScanned { get; }
+    }
+}

@@ -1,0 +1,9 @@
+// Заглушка API кассы iikoFront.
+using System;
+
+namespace Resto.Front.Api
+{
+    public interface IFrontPlugin : IDisposable
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Заглушка API кассы iikoFront.
+namespace Resto.Front.Api.UI
+{
+    public interface IViewManager
+    {
+        void ChangeProgressBarMessage(string message);
+    }
+}
