@@ -165,6 +165,19 @@ namespace Plugin.Tests
             Assert.Equal(2, _output.ToString().Split(new[] { "[Окно] LoyaltyView" }, StringSplitOptions.None).Length);
         }
 
+        [Fact]
+        public void PluginAddsGuestButtonUntilDisposed()
+        {
+            Start();
+
+            Assert.Contains("Гость", _till.Buttons.Keys);
+            _plugin.Dispose();
+            _plugin = null;
+
+            Assert.Empty(_till.Buttons);
+            Assert.False(_till.Scan("oneprice:{\"GuestInfo\":{\"PhoneNumber\":\"+79161234567\"}}", _order));
+        }
+
         public void Dispose()
         {
             _plugin?.Dispose();

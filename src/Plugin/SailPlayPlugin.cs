@@ -5,7 +5,9 @@ using Clients.SailPlay;
 using Plugin.App.Models.Configs;
 using Plugin.App.Services;
 using Plugin.App.Services.SailPlay;
+using Plugin.App.Wpf.ViewModels;
 using Plugin.Sdk.Services;
+using Plugin.Sdk.Wpf.Controls;
 using Resto.Front.Api;
 using Serilog;
 
@@ -37,6 +39,15 @@ namespace Plugin.App
 
             _disposables.Add(logger);
             _disposables.Add(quickCheckinService);
+            _disposables.Add(operationService.AddButtonToOrderEditScreen("Гость", button =>
+            {
+                var screen = new AppRouterScreen();
+                var viewModel = new GuestCheckinViewModel(configurationService, logger, dialogService, viewService, sailPlayUserService,
+                    externalDataService, orderUserService, button.OperationService, button.ViewManager, button.Order, screen,
+                    validateService, quickCheckinService);
+                viewModel.InitSubscriptions(_disposables);
+                screen.Router.Navigate.Execute(viewModel).Subscribe();
+            }));
         }
 
         public void Dispose() => _disposables.Dispose();
