@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using Plugin.App;
+using Plugin.App.Services;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 using SailPlay.Server;
@@ -177,6 +178,12 @@ namespace Plugin.Tests
             Assert.Empty(_till.Buttons);
             Assert.False(_till.Scan("oneprice:{\"GuestInfo\":{\"PhoneNumber\":\"+79161234567\"}}", _order));
         }
+
+        [Theory]
+        [InlineData("+79161234567", true)]
+        [InlineData("+7", false)]
+        public void GuestCheckinContinuesOnlyWithWholePhone(string phone, bool whole) =>
+            Assert.Equal(whole, new ValidateService().Phone(phone));
 
         public void Dispose()
         {
