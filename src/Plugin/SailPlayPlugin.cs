@@ -37,7 +37,6 @@ namespace Plugin.App
                 operationService, validateService, new OrderPromocodeService(client, externalDataService), externalDataService,
                 dialogService, PluginContext.Notifications, logger);
 
-            _disposables.Add(logger);
             _disposables.Add(quickCheckinService);
             _disposables.Add(operationService.AddButtonToOrderEditScreen("Гость", button =>
             {
@@ -48,6 +47,7 @@ namespace Plugin.App
                 viewModel.InitSubscriptions(_disposables);
                 screen.Router.Navigate.Execute(viewModel).Subscribe();
             }));
+            _disposables.Add(logger);
         }
 
         public void Dispose() => _disposables.Dispose();
