@@ -44,10 +44,12 @@ namespace Resto.Front.Api
 
         public IOrder GetOrderById(Guid orderId) => _orders.Single(order => order.Id == orderId);
 
-        public string GetOrderExternalData(IOrder order, string key) =>
-            ((Order)GetOrderById(order.Id)).ExternalData.TryGetValue(key, out var value) ? value : null;
+        private Order Find(IOrder order) => (Order)GetOrderById(order.Id);
 
-        public void AddOrderExternalData(IOrder order, string key, string value) => ((Order)GetOrderById(order.Id)).ExternalData[key] = value;
+        public string GetOrderExternalData(IOrder order, string key) =>
+            Find(order).ExternalData.TryGetValue(key, out var value) ? value : null;
+
+        public void AddOrderExternalData(IOrder order, string key, string value) => Find(order).ExternalData[key] = value;
 
         public Client SearchClientByPhone(string phone) => _clients.FirstOrDefault(client => client.Phone == phone);
 
@@ -58,7 +60,7 @@ namespace Resto.Front.Api
             return client;
         }
 
-        public void AddClientToOrder(IOrder order, Client client) => ((Order)GetOrderById(order.Id)).Client = client;
+        public void AddClientToOrder(IOrder order, Client client) => Find(order).Client = client;
 
         public IDisposable AddButtonToOrderEditScreen(string caption, Action<(IOrder Order, IOperationService OperationService, IViewManager ViewManager)> callback)
         {
