@@ -158,7 +158,7 @@ namespace Plugin.Tests
         public void SameScanWithinTwoSecondsIsSwallowed()
         {
             Start();
-            const string scan = "oneprice:{\"GuestInfo\":{\"PhoneNumber\":\"+79161234567\"}}";
+            const string scan = " oneprice:{\"GuestInfo\":{\"PhoneNumber\":\"+79161234567\"}}";
 
             Assert.True(_till.Scan(scan, _order));
             Assert.True(_till.Scan(scan, _order));

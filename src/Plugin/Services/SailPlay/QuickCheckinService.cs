@@ -164,8 +164,8 @@ namespace Plugin.App.Services.SailPlay
             _logger.Information("[QC] iiko barcode scanned: {ScanValue}", arg.Barcode);
             try
             {
-                arg.Barcode = arg.Barcode.UseScanRule(_configurationService.Get());
-                if (TryHandleAndNavigate(arg.Barcode, arg.order, arg.viewManager, arg.operationService))
+                var barcode = arg.Barcode.UseScanRule(_configurationService.Get());
+                if (TryHandleAndNavigate(barcode, arg.order, arg.viewManager, arg.operationService))
                 {
                     _lastBarcode = arg.Barcode;
                     _lastScan = DateTime.UtcNow;
