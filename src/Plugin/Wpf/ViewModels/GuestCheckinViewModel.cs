@@ -316,7 +316,7 @@ namespace Plugin.App.Wpf.ViewModels
                         "Получение информации о пользователе через номер телефона.",
                         _logger);
 
-                    user = _sailPlayUserService.GetUserDataByPhone(Phone, 10, 0, _order, true);
+                    user = _sailPlayUserService.GetUserDataByPhone(Phone, Constants.ServiceUserInfo.LevelsCount, Constants.ServiceUserInfo.ActionsCount, _order, true);
 
                     checkInType = CheckInType.Phone;
                 }
