@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Newtonsoft.Json;
 using Plugin.App.Enums;
 using Plugin.App.Extensions;
@@ -77,7 +76,7 @@ namespace Plugin.App.Services.SailPlay
             {
                 if (scanValue.StartsWith("oneprice:"))
                 {
-                    scanValue = scanValue.Remove(0, "oneprice:".Count());
+                    scanValue = scanValue.Remove(0, "oneprice:".Length);
                 }
                 _logger.Information("[QC] OnePrice QR scanned: {@QR}", scanValue);
                 return JsonConvert.DeserializeObject<QuickCheckinData>(scanValue);
