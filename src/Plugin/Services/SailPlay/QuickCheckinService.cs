@@ -66,7 +66,7 @@ namespace Plugin.App.Services.SailPlay
             
 #pragma warning disable CA1303 // Do not pass literals as localized parameters
              _subscription = _notificationService.OrderEditBarcodeScanned
-                    .Subscribe(new Func<(string, IOrder, IOperationService, IViewManager), bool>(OnBarcodeScanned));
+                    .Subscribe(OnBarcodeScanned);
 #pragma warning restore CA1303 // Do not pass literals as localized parameters
         }
 
