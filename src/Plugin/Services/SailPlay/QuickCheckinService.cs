@@ -257,7 +257,7 @@ namespace Plugin.App.Services.SailPlay
                     }
                     catch (EntityAlreadyInUseException)
                     {
-                        //igonred
+                        // ignored
                     }
                     return true;
                 }
